@@ -1,0 +1,9 @@
+using System;
+
+namespace Veltelio.Postprocessor.Main.Connector
+{
+	public interface ILogWriter
+	{
+        void WriteLog(String a_str, params String[] a_arrParams);
+    }
+}
