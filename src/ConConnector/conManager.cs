@@ -43,7 +43,7 @@ namespace Veltelio.Postprocessor.Main.Connector
                 channelProperties["authorizedGroup"] = currentIdentity.Name;
             }
             m_channel = new IpcChannel(channelProperties, null, null);
-            ChannelServices.RegisterChannel(m_channel, true);
+            ChannelServices.RegisterChannel(m_channel, Type.GetType("Mono.Runtime") == null);
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(conConnectorMethods),
                 "conConnectorMethods.rem", WellKnownObjectMode.Singleton);
 		
@@ -94,7 +94,11 @@ namespace Veltelio.Postprocessor.Main.Connector
         public void WriteLog(String a_str, params String[] a_arrParams)
         {
             if (m_form != null)
-                m_form.TextBox.Text = String.Format(a_str, a_arrParams) + "\n" + m_form.TextBox.Text;
+            {
+                String sLine = String.Format(a_str, a_arrParams);
+                MethodInvoker write = () => m_form.TextBox.Text = sLine + "\n" + m_form.TextBox.Text;
+                if (m_form.InvokeRequired) m_form.Invoke(write); else write();
+            }
         }
 
         protected void Connector_OnDestroy()
