@@ -72,9 +72,7 @@ namespace Veltelio.Postprocessor.Main.Connector.Tests
 			{
 				String sOptfile = WriteFile("two.opt", "OPT\n");
 				String sOutput = Path.Combine(s_sFolder, "two.out");
-				conConnectorMethods connector = tester.Start();
-				connector.Initialize(s_sFolder, eExternalProcessorType.V60);
-				tester.WaitFor("IsReady");
+				conConnectorMethods connector = tester.Initialize(eExternalProcessorType.V60);
 				connector.ProcessOptfile(sOptfile, WriteFile("two.cl", "GOTO/1,2,3\n\nGOTO/4,5,6\n"), sOutput);
 
 				Assert.Equal(new[] { "OnMessage 0 Option file " + Path.GetFileName(sOptfile),
@@ -89,10 +87,9 @@ namespace Veltelio.Postprocessor.Main.Connector.Tests
 		{
 			using (conTestPostTester tester = new conTestPostTester())
 			{
-				conConnectorMethods connector = tester.Start();
-				connector.Initialize(s_sFolder, eExternalProcessorType.V60);
-				tester.WaitFor("IsReady");
-				connector.ProcessOptfile(WriteFile("missing.opt", "OPT\n"), Path.Combine(s_sFolder, "missing.cl"), Path.Combine(s_sFolder, "missing.out"));
+				conConnectorMethods connector = tester.Initialize(eExternalProcessorType.V60);
+				connector.ProcessOptfile(WriteFile("missing.opt", "OPT\n"), Path.Combine(s_sFolder, "missing.cl"),
+					Path.Combine(s_sFolder, "missing.out"));
 
 				Assert.StartsWith("OnError 0 0 ", Assert.Single(tester.WaitFor("OnError")));
 			}
@@ -107,9 +104,7 @@ namespace Veltelio.Postprocessor.Main.Connector.Tests
 			{
 				String sOutput = Path.Combine(s_sFolder, "v48.out");
 				File.Delete(sOutput);
-				conConnectorMethods connector = tester.Start();
-				connector.Initialize(s_sFolder, a_mode);
-				tester.WaitFor("IsReady");
+				conConnectorMethods connector = tester.Initialize(a_mode);
 				connector.ProcessOptfile(WriteFile("v48.opt", "V48\n"), WriteFile("v48.cl", "GOTO/1,2,3\n"), sOutput);
 
 				Assert.StartsWith(a_sEnd, tester.WaitFor(a_sEnd.Split(' ')[0]).Last());
@@ -132,10 +127,7 @@ namespace Veltelio.Postprocessor.Main.Connector.Tests
 		{
 			using (conTestPostTester tester = new conTestPostTester())
 			{
-				conConnectorMethods connector = tester.Start();
-				connector.Initialize(s_sFolder, eExternalProcessorType.V60);
-				tester.WaitFor("IsReady");
-				connector.Destroy();
+				tester.Initialize(eExternalProcessorType.V60).Destroy();
 				Assert.True(tester.Connector.WaitForExit(20000));
 			}
 		}

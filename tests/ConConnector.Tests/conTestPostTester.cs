@@ -58,6 +58,15 @@ namespace Veltelio.Postprocessor.Main.Connector.Tests
 			return Methods;
 		}
 
+		// Starts the connector, initializes it with the library in a_mode and waits until it is ready.
+		public conConnectorMethods Initialize(eExternalProcessorType a_mode)
+		{
+			conConnectorMethods connector = Start();
+			connector.Initialize(s_sFolder, a_mode);
+			WaitFor("IsReady");
+			return connector;
+		}
+
 		public conConnectorMethods Methods
 		{
 			get
