@@ -2,17 +2,17 @@ namespace Veltelio.Postprocessor.Main.Connector
 {
 	public abstract class conConnectorProxy
 	{
-        protected static IConnectorWrapper s_conector;
+        protected static IConnectorWrapper s_connector;
         public static string m_sLibraryPath;
         public static IConnectorWrapper Connector 
         {
             get
             {
-                return s_conector;
+                return s_connector;
             }
             set
             {
-                s_conector = value;
+                s_connector = value;
             }
         }
 	}
