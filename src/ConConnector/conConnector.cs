@@ -6,7 +6,7 @@ namespace Veltelio.Postprocessor.Main.Connector
 {
 	public class conConnector : conRemotingPinger, IConnectorWrapper
 	{
-        #region IConConnector Members
+        #region IConnectorWrapper Members
 
         public Action<String, String, String> OnProcessOptfile;
         public Action<String, eExternalProcessorType> OnInitialize;

@@ -4,7 +4,7 @@ namespace Veltelio.Postprocessor.Main.Connector
 {
 	public class conPostTester : MarshalByRefObject, IPostTesterWrapper
 	{
-        #region IConPostTester Members
+        #region IPostTesterWrapper Members
 
         public Action<int, int, int> OnProgress;
         public Action<int, String> OnMessage;
