@@ -1,7 +1,4 @@
-using Veltelio.Postprocessor.Main.Connector;
 using System;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Channels.Ipc;
 
 namespace Veltelio.Postprocessor.Main.Connector
 {
