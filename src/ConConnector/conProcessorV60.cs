@@ -11,7 +11,7 @@ namespace Veltelio.Postprocessor.Main.Connector
         protected object m_processor;
         protected conPostTesterMethods m_postTester;
         protected Type m_procType;
-        protected System.Reflection.Assembly m_asm;
+        protected Assembly m_asm;
 
         protected EventInfo m_eiOnMessage;
         protected EventInfo m_eiOnError;
